@@ -153,7 +153,7 @@ namespace lorrevia.com.Bridge.DB {
 			if (s_ConnectionType == ConnectionTypeCode.Windows_Authentication)
 				local_Source = "Application Name={0};Server={1};Database=master;Connection Timeout={5};Integrated Security=SSPI";
 			else
-				local_Source = "Application Name={0};Network Library=dbmssocn;Data Source={1},{2};Database=master;Connection Timeout={5};Persist Security Info=true;User ID={3};Password={4}";
+				local_Source = "Application Name={0};Data Source=tcp:{1},{2};Database=master;Connection Timeout={5};Persist Security Info=true;User ID={3};Password={4}";
 			return string.Format(local_Source
 				, inAppName
 				, inFQDN

@@ -1,0 +1,3 @@
+namespace lorrevia.com.Bridge.DB {
+	public delegate DBTableBase NewObjectDelegate(DBReaderBase inReader);
+}
