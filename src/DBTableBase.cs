@@ -7,7 +7,6 @@ namespace lorrevia.com.Bridge.DB {
 		protected Func<string> UpdateInterface;
 		protected Func<string> DeleteInterface;
 		protected Action ClearInterface;
-		// puts the row's values back after a failed write
 		protected Action RecoverInterface;
 
 		protected DBTableBase() { }

@@ -1,6 +1,5 @@
-// A stand-in for SQL Server, not SQL Server: it speaks the part of TDS 7.4 (MS-TDS) that System.Data.SqlClient uses
-// (PRELOGIN without TLS, LOGIN7 for any user, SQL batches, transaction manager requests) on 127.0.0.1
-// and runs each batch on one in-memory SQLite database that all its connections share. Every column is sent as NVARCHAR.
+// A stand-in for SQL Server: speaks the part of TDS 7.4 that System.Data.SqlClient uses (no TLS, any user, SQL batches,
+// transactions) on 127.0.0.1, and runs each batch on one in-memory SQLite database, every column sent as NVARCHAR.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
