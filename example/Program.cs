@@ -8,15 +8,14 @@ using lorrevia.com.Bridge.DB;
 namespace lorrevia.com.Bridge.Example {
 	public class Program {
 		// this machine's server entry: key, principal, mirror
-		private const string c_ServerCSV = "local,127.0.0.1,127.0.0.1";
+		private static readonly INIDBEnvironments_Server s_Server = new INIDBEnvironments_Server("local,127.0.0.1,127.0.0.1");
 
 		public static DBConnectionSQL Connect() {
-			INIDBEnvironments_Server local_Server = new INIDBEnvironments_Server(c_ServerCSV);
-			return new DBConnectionSQL(INIDBMasterConnect.GetSQLConnectionString("BackEnd example", local_Server.PrincipalServer_IP), INIDBMasterConnect.CommandTimeoutSeconds);
+			return new DBConnectionSQL(INIDBMasterConnect.GetSQLConnectionString("BackEnd example", s_Server.PrincipalServer_IP), INIDBMasterConnect.CommandTimeoutSeconds);
 		}
 
 		public static void Main() {
-			Console.WriteLine("server: " + new INIDBEnvironments_Server(c_ServerCSV).GetDBConnectSource(INIDBMasterConnect.PortNumber.ToString()));
+			Console.WriteLine("server: " + s_Server.GetDBConnectSource(INIDBMasterConnect.PortNumber.ToString()));
 			using (DBConnectionSQL local_Connection = Connect()) {
 				Console.WriteLine("create table: " + DBTableSQLBase.ExecuteNonQuery(Member.c_CreateTable, local_Connection));
 				Member[] local_Members = { new Member(1, "Alice"), new Member(2, "Bob O'Brien"), new Member(3, "Carol") };

@@ -122,8 +122,9 @@ namespace Stubs {
 				if (local_Paging.Success) {
 					List<string[]> local_Rows = ReadRows(local_Reader);
 					int local_CurRow = int.Parse(local_Paging.Groups[2].Value);
+					int local_EndRow = int.Parse(local_Paging.Groups[3].Value);
 					Fetch(inWriter, local_Reader, local_Rows, local_CurRow);
-					while (++local_CurRow < int.Parse(local_Paging.Groups[3].Value) && Fetch(inWriter, local_Reader, local_Rows, local_CurRow)) { }
+					while (++local_CurRow < local_EndRow && Fetch(inWriter, local_Reader, local_Rows, local_CurRow)) { }
 				} else {
 					do {
 						if (local_Reader.FieldCount > 0)
