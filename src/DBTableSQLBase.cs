@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Linq;
 
 using lorrevia.com.Bridge.Common;
@@ -211,13 +212,13 @@ namespace lorrevia.com.Bridge.DB {
 			else
 				return "NULL";
 		}
-		public static string SetDBInt(int inInt) { return inInt.ToString(); }
-		public static string SetDBLong(long inLong) { return inLong.ToString(); }
-		public static string SetDBDecimal(decimal inDecimal) { return inDecimal.ToString(); }
+		public static string SetDBInt(int inInt) { return inInt.ToString(CultureInfo.InvariantCulture); }
+		public static string SetDBLong(long inLong) { return inLong.ToString(CultureInfo.InvariantCulture); }
+		public static string SetDBDecimal(decimal inDecimal) { return inDecimal.ToString(CultureInfo.InvariantCulture); }
 		public static string SetDBUint(uint inUint) { return inUint.ToString(); }
 		public static string SetDBUlong(ulong inUlong) { return inUlong.ToString(); }
-		public static string SetDBSingle(Single inSingle) { return inSingle.ToString(); }
-		public static string SetDBDouble(double inDouble) { return inDouble.ToString(); }
+		public static string SetDBSingle(Single inSingle) { return inSingle.ToString(CultureInfo.InvariantCulture); }
+		public static string SetDBDouble(double inDouble) { return inDouble.ToString(CultureInfo.InvariantCulture); }
 
 		public static string LikeSQL_DOS(string inValue) {
 			if (inValue.IndexOf("*") == -1 &&

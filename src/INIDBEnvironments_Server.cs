@@ -50,7 +50,7 @@ namespace lorrevia.com.Bridge.DB {
 			}
 		}
 
-		private string m_DBConnectSource_PortString = null;
+		private volatile string m_DBConnectSource_PortString = null;
 		private string m_DBConnectSource = null;
 		public string GetDBConnectSource(string inPortString) {
 			if (CheckChangeDBConnectSource(inPortString) == false)
@@ -60,8 +60,8 @@ namespace lorrevia.com.Bridge.DB {
 				if (CheckChangeDBConnectSource(inPortString) == false)
 					return m_DBConnectSource;
 
-				m_DBConnectSource_PortString = inPortString;
 				m_DBConnectSource = GetConnectionSource(m_PrincipalServer_IP, inPortString);
+				m_DBConnectSource_PortString = inPortString;
 				return m_DBConnectSource;
 			}
 		}
@@ -88,7 +88,7 @@ namespace lorrevia.com.Bridge.DB {
 			return inFQDN + "," + inPortString;
 		}
 
-		private string m_DBConnectSourceWithFailoverPartner_PortString = null;
+		private volatile string m_DBConnectSourceWithFailoverPartner_PortString = null;
 		private string m_DBConnectSourceWithFailoverPartner = null;
 		public string GetDBConnectSourceWithFailoverPartner(string inPortString) {
 			if (CheckChangeDBConnectSourceWithFailoverPartner(inPortString) == false)
@@ -98,10 +98,10 @@ namespace lorrevia.com.Bridge.DB {
 				if (CheckChangeDBConnectSourceWithFailoverPartner(inPortString) == false)
 					return m_DBConnectSourceWithFailoverPartner;
 
-				m_DBConnectSourceWithFailoverPartner_PortString = inPortString;
 				string principalConnectSource = GetConnectionSource(m_PrincipalServer_IP, inPortString);
 				string mirrorConnectSource = GetConnectionSource(m_MirrorServer_IP, inPortString);
 				m_DBConnectSourceWithFailoverPartner = string.Format("{0}; failover partner={1}", principalConnectSource, mirrorConnectSource);
+				m_DBConnectSourceWithFailoverPartner_PortString = inPortString;
 				return m_DBConnectSourceWithFailoverPartner;
 			}
 		}

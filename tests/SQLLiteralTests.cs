@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using lorrevia.com.Bridge.Common;
 using lorrevia.com.Bridge.DB;
 using Xunit;
@@ -15,6 +16,17 @@ public class SQLLiteralTests {
 		Assert.Equal("0x0AFF", DBTableSQLBase.SetDBBinary(new byte[] { 0x0A, 0xFF }));
 		Assert.Equal("'2026/01/02 03:04:05.678'", DBTableSQLBase.SetDBUTCDateTime_Null(new UTCDateTime(new DateTime(2026, 1, 2, 3, 4, 5, 678))));
 		Assert.Equal("NULL", DBTableSQLBase.SetDBUTCDateTime_Null(new UTCDateTime(DateTime.MinValue)));
+	}
+
+	[Fact]
+	public void NumbersIgnoreCulture() {
+		CultureInfo local_Culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("sv-SE");
+		try {
+			Assert.Equal("-1.5 -1.5 -1.5 -2 -2", DBTableSQLBase.SetDBDecimal(-1.5m) + " " + DBTableSQLBase.SetDBSingle(-1.5f) + " " + DBTableSQLBase.SetDBDouble(-1.5) + " " + DBTableSQLBase.SetDBInt(-2) + " " + DBTableSQLBase.SetDBLong(-2));
+		} finally {
+			CultureInfo.CurrentCulture = local_Culture;
+		}
 	}
 
 	[Fact]
