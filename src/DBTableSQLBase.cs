@@ -154,8 +154,8 @@ namespace lorrevia.com.Bridge.DB {
 			return GetCommand(inSQL, inConnection, inConnection.CommandTimeout);
 		}
 		public static SqlCommand GetCommand(string inSQL, DBConnectionBase inConnection, int inCommandTimeout) {
-			inSQL = ((DBConnectionSQL)inConnection).ConvertTableName(inSQL);
 			DBConnectionSQL local_Connection = (DBConnectionSQL)inConnection;
+			inSQL = local_Connection.ConvertTableName(inSQL);
 			if (inConnection.InTransaction)
 				return new SqlCommand(inSQL, local_Connection.Connection, local_Connection.Transaction) { CommandTimeout = inCommandTimeout };
 			else
