@@ -16,8 +16,7 @@ namespace lorrevia.com.Bridge.DB {
 			using (SqlCommand cmd = GetCommand(inSelect, inConnection, inCommandTimeout)) {
 				using (SqlDataReader reader = cmd.ExecuteReader()) {
 					while (reader.Read()) {
-						DBTableBase local_DBTableBase = inNewObjectInterface(new DBReaderSQL(reader));
-						retList.Add(local_DBTableBase);
+						retList.Add(inNewObjectInterface(new DBReaderSQL(reader)));
 					}
 				}
 			}
@@ -54,8 +53,7 @@ namespace lorrevia.com.Bridge.DB {
 			using (SqlCommand cmd = GetCommand(string.Format(local_SQL, inSelect, rowStart, rowEnd), inConnection, inCommandTimeout)) {
 				using (SqlDataReader reader = cmd.ExecuteReader()) {
 					while (reader.Read()) {
-						DBTableBase local_DBTableBase = inNewObjectInterface(new DBReaderSQL(reader));
-						retList.Add(local_DBTableBase);
+						retList.Add(inNewObjectInterface(new DBReaderSQL(reader)));
 						reader.NextResult();
 					}
 				}

@@ -78,8 +78,7 @@ namespace lorrevia.com.Bridge.DB {
 				if (networkInterface.Name.ToLower().EndsWith("loopback interface")) {
 					continue;
 				}
-				System.Net.NetworkInformation.UnicastIPAddressInformationCollection unicastIPAddressInformationCollection = networkInterface.GetIPProperties().UnicastAddresses;
-				foreach (System.Net.NetworkInformation.UnicastIPAddressInformation unicastIPAddressInformation in unicastIPAddressInformationCollection) {
+				foreach (System.Net.NetworkInformation.UnicastIPAddressInformation unicastIPAddressInformation in networkInterface.GetIPProperties().UnicastAddresses) {
 					if (unicastIPAddressInformation.Address.ToString() == inFQDN) {
 						return "127.0.0.1," + inPortString;
 					}
